@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class FallingLineSets {
+	public bool IsFalling { get; set; }
+
+	private List<GameLine> fallingLines = new List<GameLine >();
+	public List<GameLine> FallingLines {
+		get { return fallingLines; }
+		set { fallingLines = value; }
+	}
+
+	public int IndexToCheck {get;set;}
+
+	private GameObject [] bellowLineToStartCheck = new GameObject[4];
+	public GameObject[] BellowLineToStartCheck {
+		get { return bellowLineToStartCheck; }
+		set { bellowLineToStartCheck = value; }
+	}
+
+	private GameObject [] aboveLineToStartCheck = new GameObject[4];
+	public GameObject[] AboveLineToStartCheck {
+		get { return aboveLineToStartCheck; }
+		set { aboveLineToStartCheck = value; }
+	}
+
+	public int LineStopIndex {get;set;}
+
+	public int FallingLineStopIndex {get;set;}
+	
+	public bool IsPlayerSet { get; set; }
+	
+	public void AddLine(GameLine gameLine) {
+		fallingLines.Add (gameLine);
+	}
+}
