@@ -11,5 +11,6 @@ public class LightShaft : MonoBehaviour {
 	private bool isSmall;
 
 	public void OnAnimationEnd() {
+		spawner.StartAnim(index, isSmall);
 	}
 }

@@ -430,8 +430,8 @@ public class ScoreController : MonoBehaviour
 
     public void LikeClicked()
     {
-        
-        
+        Application.OpenURL("market://details?id=com.stackpuzzle.game");
+        DataManager.SetRateFlag();
     }
 
     public void TogglePauseButton(bool show)

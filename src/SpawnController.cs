@@ -1006,7 +1006,7 @@ public class SpawnController : MonoBehaviour
         var currentSpawnPositionY = playerPiecesPosition + playerPiecesSpawnPosition;
         for (int i = 0; i < step.Count; i++)
         {
-            int[] line = (int[])step[playerPatternConfig.reverse ? step.Count - 1 - i : i];
+            int[] line = (int[])((ArrayList)step[playerPatternConfig.reverse ? step.Count - 1 - i : i])[0];
             var go = CreateLine(currentSpawnPositionY, currentPlayerStepContainer.transform, line, playerPatternConfig.lineIndexesOffset, playerPatternConfig.color);
 
             rotatingPlayerClones.Add(go);
@@ -1044,7 +1044,7 @@ public class SpawnController : MonoBehaviour
         spawnedNextClones.Clear();
         for (int i = 0; i < step.Count; i++)
         {
-            int[] line = (int[])step[reverse ? step.Count - 1 - i : i];
+            int[] line = (int[])((ArrayList)step[reverse ? step.Count - 1 - i : i])[0];
             int indexCount = line.Length;
 
             for (int j = 0; j < indexCount; j++)

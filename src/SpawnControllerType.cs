@@ -1,0 +1,6 @@
+public enum SpawnControllerType {
+	LEVEL_THRESHOLD,
+	SURVIVAL,
+	TIME_CHALLENGE,
+	BRICK_PICK
+}

@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine's platform services: Time, Input, Screen, Application, PlayerPrefs, Debug, scenes and asserts.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine {
+	public static class Time {
+		public static float time { get { return (float)Driver.time; } }
+		public static float deltaTime { get { return Driver.FrameTime; } }
+		public static int frameCount { get { return (int)Driver.frameCount; } }
+	}
+
+	public enum KeyCode { None, Escape, Space, Return, Backspace, LeftArrow, RightArrow, UpArrow, DownArrow }
+
+	public static class Input {
+		internal static bool down, up, held;
+		internal static Vector3 position;
+		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
+
+		internal static void Clear() {
+			down = up = false;
+			keys.Clear();
+		}
+
+		public static Vector3 mousePosition { get { return position; } }
+		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
+		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
+		public static bool GetMouseButton(int button) { return button == 0 && held; }
+	}
+
+	public static class Screen {
+		public static int width { get { return 1080; } }
+		public static int height { get { return 1920; } }
+		public static float dpi { get { return 420; } }
+	}
+
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+
+	public static class Application {
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static string persistentDataPath { get { return Driver.dataPath; } }
+		public static void OpenURL(string url) { Driver.Print("[url] " + url); }
+		public static void Quit() { Driver.QuitRequested = true; }
+	}
+
+	// Kept in a file under persistentDataPath, written at every change.
+	public static class PlayerPrefs {
+		static Dictionary<string, string> values = new Dictionary<string, string>();
+
+		static string FilePath { get { return Path.Combine(Driver.dataPath, "PlayerPrefs.json"); } }
+
+		internal static void Load() {
+			values = File.Exists(FilePath)
+				? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
+				: new Dictionary<string, string>();
+		}
+
+		static void Set(string key, string value) {
+			values[key] = value;
+			Save();
+		}
+
+		static string Get(string key) {
+			string value;
+			return values.TryGetValue(key, out value) ? value : null;
+		}
+
+		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
+		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
+		public static void SetString(string key, string value) { Set(key, value); }
+		public static int GetInt(string key, int defaultValue = 0) { int v; return int.TryParse(Get(key), out v) ? v : defaultValue; }
+		public static float GetFloat(string key, float defaultValue = 0) {
+			float v;
+			return float.TryParse(Get(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
+		}
+		public static string GetString(string key, string defaultValue = "") { return Get(key) ?? defaultValue; }
+		public static bool HasKey(string key) { return values.ContainsKey(key); }
+		public static void DeleteKey(string key) { values.Remove(key); Save(); }
+		public static void DeleteAll() { values.Clear(); Save(); }
+		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(values)); }
+	}
+
+	public static class Debug {
+		public static void Log(object message) { Console.WriteLine(message); }
+		public static void LogWarning(object message) { Console.WriteLine("warning: " + message); }
+		public static void LogError(object message) { Console.WriteLine("error: " + message); }
+	}
+}
+
+namespace UnityEngine.SceneManagement {
+	public static class SceneManager {
+		// At the end of the frame, as the engine does.
+		public static void LoadScene(int sceneBuildIndex) { Driver.RequestScene(sceneBuildIndex); }
+	}
+}
+
+namespace UnityEngine.Assertions {
+	public static class Assert {
+		public static void IsTrue(bool condition) { if (!condition) throw new Exception("Assertion failed"); }
+		public static void IsNotNull(object value) { if (value == null) throw new Exception("Assertion failed: null"); }
+	}
+}
