@@ -68,7 +68,17 @@ namespace UnityEngine {
 
 		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
 
-		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+		public static Quaternion Inverse(Quaternion q) {
+			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
+			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
+		}
+
+		public Quaternion normalized {
+			get {
+				float n = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
+				return new Quaternion(x / n, y / n, z / n, w / n);
+			}
+		}
 
 		public Vector3 eulerAngles {
 			get {

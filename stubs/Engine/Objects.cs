@@ -218,7 +218,12 @@ namespace UnityEngine {
 		internal readonly List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get; set; }
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		Quaternion ownRotation = Quaternion.identity;
+
+		public Quaternion localRotation {
+			get { return ownRotation; }
+			set { ownRotation = value.normalized; }
+		}
 
 		public Transform parent {
 			get { return parentTransform; }
