@@ -20,14 +20,12 @@ namespace GoogleMobileAds.Api {
 	}
 
 	public class AdSize {
-		public static readonly AdSize Banner = new AdSize();
 		public static readonly AdSize SmartBanner = new AdSize();
 
 		private AdSize() { }
 	}
 
 	public enum AdPosition {
-		Top,
 		Bottom
 	}
 

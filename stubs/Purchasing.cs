@@ -163,9 +163,6 @@ namespace UnityEngine.Purchasing {
 		}
 
 		public void InitiatePurchase(Product product) {
-			if (product == null) {
-				throw new ArgumentNullException("product");
-			}
 			Driver.Print("[store] purchase of " + product.definition.id + ": not paid");
 			Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine {
 		internal static readonly List<Component> components = new List<Component>();
 		static readonly List<Behaviour> pendingStart = new List<Behaviour>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<KeyValuePair<Object, double>> delayedDestroys = new List<KeyValuePair<Object, double>>();
 		static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly List<GameObject> deferred = new List<GameObject>();
@@ -43,7 +42,6 @@ namespace UnityEngine {
 			components.Clear();
 			pendingStart.Clear();
 			coroutines.Clear();
-			delayedDestroys.Clear();
 			deferred.Clear();
 			deferDepth = 0;
 			frameCount = 0;
@@ -122,28 +120,19 @@ namespace UnityEngine {
 			}
 			coroutines.RemoveAll(c => c.done);
 
-			foreach (KeyValuePair<Object, double> pair in delayedDestroys.ToArray()) {
-				if (time + 1e-6 < pair.Value) continue;
-				delayedDestroys.Remove(pair);
-				Destroy(pair.Key);
-			}
-
 			if (pendingScene >= 0) LoadScene(pendingScene);
 			Input.Clear();
 		}
 
 		public static void MouseDown(Vector3 screenPosition) {
 			Input.position = screenPosition;
-			Input.down = Input.held = true;
+			Input.down = true;
 		}
 
 		public static void MouseUp(Vector3 screenPosition) {
 			Input.position = screenPosition;
 			Input.up = true;
-			Input.held = false;
 		}
-
-		public static void MouseMove(Vector3 screenPosition) { Input.position = screenPosition; }
 
 		public static void KeyDown(KeyCode key) { Input.keys.Add(key); }
 
@@ -240,10 +229,6 @@ namespace UnityEngine {
 			c.destroyed = true;
 			c.gameObject.components.Remove(c);
 			components.Remove(c);
-		}
-
-		internal static void DestroyLater(Object obj, float delay) {
-			delayedDestroys.Add(new KeyValuePair<Object, double>(obj, time + delay));
 		}
 
 		internal static MethodInfo FindMethod(Type type, string name) {

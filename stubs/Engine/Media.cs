@@ -13,13 +13,11 @@ namespace UnityEngine {
 		public Material(string name) { this.name = name; }
 		public void SetColor(string property, Color value) { colors[property] = value; }
 		public Color GetColor(string property) { Color c; return colors.TryGetValue(property, out c) ? c : Color.black; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 	}
 
 	public class Renderer : Component {
 		[SerializeField] Material shared;
 		public Material sharedMaterial { get { return shared; } set { shared = value; } }
-		public Material material { get { return shared; } set { shared = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }

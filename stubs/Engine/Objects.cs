@@ -8,9 +8,6 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)]
 	public class SerializeField : Attribute { }
 
-	[AttributeUsage(AttributeTargets.Field)]
-	public class HideInInspector : Attribute { }
-
 	public class Object {
 		string objectName = "";
 		internal bool destroyed;
@@ -33,21 +30,9 @@ namespace UnityEngine {
 
 		public override string ToString() { return name; }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			T clone = (T)Cloner.Clone(original, null);
-			Transform t = clone is GameObject ? ((GameObject)(Object)clone).transform : ((Component)(Object)clone).transform;
-			t.position = position;
-			t.rotation = rotation;
-			return clone;
-		}
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
 		public static void Destroy(Object obj) { Driver.Destroy(obj); }
-
-		public static void Destroy(Object obj, float delay) { Driver.DestroyLater(obj, delay); }
 
 		public static void DontDestroyOnLoad(Object obj) {
 			GameObject go = obj is Component ? ((Component)obj).gameObject : (GameObject)obj;
@@ -79,9 +64,6 @@ namespace UnityEngine {
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
-		public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
 	}
 
 	public class Behaviour : Component {
@@ -92,8 +74,6 @@ namespace UnityEngine {
 			get { return isEnabled; }
 			set { isEnabled = value; Driver.Refresh(owner); }
 		}
-
-		public bool isActiveAndEnabled { get { return live; } }
 
 		// The engine's own per-frame work of a built-in component (the animators).
 		internal virtual void EngineUpdate() { }
@@ -123,10 +103,6 @@ namespace UnityEngine {
 			foreach (Coroutine c in coroutines.ToArray()) {
 				if (c.methodName == methodName) c.Stop();
 			}
-		}
-
-		public void StopCoroutine(Coroutine routine) {
-			if (routine != null) routine.Stop();
 		}
 
 		public void StopAllCoroutines() {
@@ -164,7 +140,7 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		public Component AddComponent(Type type) {
+		Component AddComponent(Type type) {
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.owner = this;
 			components.Add(c);
@@ -180,30 +156,12 @@ namespace UnityEngine {
 			return default(T);
 		}
 
-		public Component GetComponent(Type type) {
-			foreach (Component c in components) {
-				if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponents<T>() {
 			List<T> found = new List<T>();
 			foreach (Component c in components) {
 				if (c is T && !c.destroyed) found.Add((T)(object)c);
 			}
 			return found.ToArray();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false) {
-			if (!includeInactive && !activeInHierarchy) return default(T);
-			T own = GetComponent<T>();
-			if (own != null) return own;
-			foreach (Transform child in transform) {
-				T found = child.gameObject.GetComponentInChildren<T>(includeInactive);
-				if (found != null) return found;
-			}
-			return default(T);
 		}
 
 		public void SendMessage(string methodName) {
@@ -259,15 +217,7 @@ namespace UnityEngine {
 			set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles {
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
-		public Vector3 localEulerAngles {
-			get { return localRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
@@ -280,8 +230,6 @@ namespace UnityEngine {
 		}
 
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-		public Vector3 TransformPoint(Vector3 point) { return position + rotation * point; }
 
 		// By index, as the engine does: a child that leaves during the loop is skipped instead of throwing.
 		public IEnumerator GetEnumerator() {
@@ -317,7 +265,7 @@ namespace UnityEngine {
 	// Instantiate: each component made anew by its constructor, then the fields that the engine serializes copied,
 	// references into the cloned hierarchy pointed at their clones.
 	static class Cloner {
-		internal static Object Clone(Object original, Transform parent) {
+		internal static Object Clone(Object original) {
 			GameObject source = original is Component ? ((Component)original).gameObject : (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject clone;
@@ -327,7 +275,6 @@ namespace UnityEngine {
 				foreach (KeyValuePair<Object, Object> pair in map) {
 					if (pair.Key is Component && !(pair.Key is Transform)) CopyFields(pair.Key, pair.Value, map);
 				}
-				if (parent != null) clone.transform.SetParent(parent, false);
 			}
 			return original is Component ? map[original] : clone;
 		}

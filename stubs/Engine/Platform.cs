@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's platform services: Time, Input, Screen, Application, PlayerPrefs, Debug, scenes and asserts.
+// Stand-in for the Unity engine's platform services: Time, Input, Screen, Application, PlayerPrefs, scenes and asserts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,13 +8,12 @@ namespace UnityEngine {
 	public static class Time {
 		public static float time { get { return (float)Driver.time; } }
 		public static float deltaTime { get { return Driver.FrameTime; } }
-		public static int frameCount { get { return (int)Driver.frameCount; } }
 	}
 
-	public enum KeyCode { None, Escape, Space, Return, Backspace, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { None, Escape }
 
 	public static class Input {
-		internal static bool down, up, held;
+		internal static bool down, up;
 		internal static Vector3 position;
 		internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
@@ -25,19 +24,16 @@ namespace UnityEngine {
 
 		public static Vector3 mousePosition { get { return position; } }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
 	}
 
 	public static class Screen {
 		public static int width { get { return 1080; } }
 		public static int height { get { return 1920; } }
-		public static float dpi { get { return 420; } }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android, LinuxPlayer }
 
 	public static class Application {
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
@@ -78,16 +74,10 @@ namespace UnityEngine {
 		}
 		public static string GetString(string key, string defaultValue = "") { return Get(key) ?? defaultValue; }
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); Save(); }
 		public static void DeleteAll() { values.Clear(); Save(); }
 		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(values)); }
 	}
 
-	public static class Debug {
-		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("warning: " + message); }
-		public static void LogError(object message) { Console.WriteLine("error: " + message); }
-	}
 }
 
 namespace UnityEngine.SceneManagement {
@@ -97,9 +87,7 @@ namespace UnityEngine.SceneManagement {
 	}
 }
 
+// Only its `using` is in the scripts.
 namespace UnityEngine.Assertions {
-	public static class Assert {
-		public static void IsTrue(bool condition) { if (!condition) throw new Exception("Assertion failed"); }
-		public static void IsNotNull(object value) { if (value == null) throw new Exception("Assertion failed: null"); }
-	}
+	public static class Assert { }
 }

@@ -6,8 +6,6 @@ using UnityEngine;
 namespace Lean {
 	public class LeanFinger {
 		public Vector2 SwipeDelta;
-		public Vector2 StartScreenPosition;
-		public Vector2 ScreenPosition;
 	}
 
 	public class LeanTouch : MonoBehaviour {
@@ -26,13 +24,10 @@ namespace Lean {
 			}
 			if (Input.GetMouseButtonUp(0) && fingerDown) {
 				fingerDown = false;
-				Vector2 screenPosition = Input.mousePosition;
-				Vector2 swipeDelta = screenPosition - startScreenPosition;
+				Vector2 swipeDelta = (Vector2)Input.mousePosition - startScreenPosition;
 				if (swipeDelta.magnitude >= SwipeThreshold && OnFingerSwipe != null) {
 					LeanFinger finger = new LeanFinger();
 					finger.SwipeDelta = swipeDelta;
-					finger.StartScreenPosition = startScreenPosition;
-					finger.ScreenPosition = screenPosition;
 					OnFingerSwipe(finger);
 				}
 			}
