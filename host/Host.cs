@@ -17,7 +17,6 @@ public static class Host {
 		if (string.IsNullOrEmpty(dataPath)) {
 			dataPath = Path.Combine(Path.GetTempPath(), "stackpuzzle");
 		}
-		Directory.CreateDirectory(dataPath);
 		Scenes.Register();
 		Driver.Reset(dataPath);
 		Driver.LoadScene(0);

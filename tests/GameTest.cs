@@ -12,8 +12,13 @@ public abstract class GameTest : IDisposable {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "stackpuzzle-tests", Guid.NewGuid().ToString("N"));
 
 	protected GameTest() {
-		MainMenuHandler.fromGame = false;
 		UnityEngine.Random.InitState(7);
+		Restart();
+	}
+
+	// Starts the app again on the same data, as a player opening it anew.
+	protected void Restart() {
+		MainMenuHandler.fromGame = false;
 		Host.Start(dataPath);
 	}
 

@@ -327,8 +327,7 @@ public class GameTests : GameTest {
 		Run("tap", "click ScoreController.LikeClicked");
 		Assert.True(Printed("[url] market://details?id=com.stackpuzzle.game"));
 		Assert.True(DataManager.HasRateFlag());
-		MainMenuHandler.fromGame = false;
-		Host.Start(dataPath);
+		Restart();
 		Assert.True(DataManager.HasRateFlag());
 	}
 
@@ -342,8 +341,7 @@ public class GameTests : GameTest {
 		Run("click SpawnController.unpauseApp");
 		Assert.False(GameMusicPlaying());
 
-		MainMenuHandler.fromGame = false;
-		Host.Start(dataPath);
+		Restart();
 		StartGame(0);
 		Assert.False(GameMusicPlaying());
 		Run("click SpawnController.TryPauseApp");

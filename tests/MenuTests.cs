@@ -7,11 +7,6 @@ using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests : GameTest {
-	static void Restart(string dataPath) {
-		MainMenuHandler.fromGame = false;
-		Host.Start(dataPath);
-	}
-
 	[Fact]
 	public void MenuTowerRisesTurnsRecyclesWithThemeMusicSignInAndAnalytics() {
 		MainMenuHandler menu = Live<MainMenuHandler>();
@@ -82,7 +77,7 @@ public class MenuTests : GameTest {
 		Assert.Equal("AudioManager: Sounds/menu_music stopped", Shown("AudioManager"));
 		Assert.False(AudioManager.HasSound());
 		Assert.False(AudioManager.HasMusic());
-		Restart(dataPath);
+		Restart();
 		Run("wait 1");
 		Assert.Equal("SoundButton: sound_off", Shown("SoundButton"));
 		Assert.Equal("AudioManager: Sounds/menu_music stopped", Shown("AudioManager"));
@@ -165,7 +160,7 @@ public class MenuTests : GameTest {
 		Assert.Equal("ModButton2: LOCKED", Shown("ModButton2"));
 		Run("click MainMenuHandler.SelectMod 2");
 		Assert.Equal("UnlockInfoText: SCORE 80 IN A GAME TO UNLOCK TIME TRIAL", Shown("UnlockInfoText"));
-		Restart(dataPath);
+		Restart();
 		Run("click MainMenuHandler.PlayGame");
 		Assert.Equal("ModButton1: SURVIVAL", Shown("ModButton1"));
 		Run("click MainMenuHandler.SelectMod 3");
@@ -175,7 +170,7 @@ public class MenuTests : GameTest {
 	[Fact]
 	public void PremiumStaysWithTheStoreAcrossShareSceneLoadsAndRestart() {
 		Run("click MainMenuHandler.onProBuyClick");
-		Restart(dataPath);
+		Restart();
 		Assert.False(DataManager.Instance.HasPro);
 		Assert.NotNull(Shown("ProContainer"));
 		Assert.True(Printed("[ads] banner shown"));
