@@ -74,7 +74,7 @@ public class AdManager : Singleton<AdManager> {
     }
 
     public void ShowInterstitial() {
-		if (this.interstitial.IsLoaded() && Time.time - lastInterstitialAdTime > 60f) {
+		if (this.interstitial != null && this.interstitial.IsLoaded() && Time.time - lastInterstitialAdTime > 60f) {
 			lastInterstitialAdTime = Time.time;
             this.interstitial.Show();
         } 

@@ -365,8 +365,9 @@ public class MainMenuHandler : MonoBehaviour
         }
 
         //Despawn any pieces under parent
-        foreach (Transform piece in gameLine.gameObject.transform)
+        for (int c = gameLine.gameObject.transform.childCount - 1; c >= 0; c--)
         {
+            Transform piece = gameLine.gameObject.transform.GetChild(c);
             piece.SetParent(null);
             spawnedPiecesClones.Remove(piece.gameObject);
             PoolGamePiece.FastDespawn(piece.gameObject, 0);
@@ -423,7 +424,7 @@ public class MainMenuHandler : MonoBehaviour
                 // The arch theme turns each piece to face its slot, 90 degrees per index, e.g.
                 // slot 3 turns 270 degrees.
                 float angle = pieceIndex * 90;
-                pieceClone.transform.rotation = Quaternion.identity * Quaternion.AngleAxis(angle, Vector3.up);
+                pieceClone.transform.localRotation = Quaternion.identity * Quaternion.AngleAxis(angle, Vector3.up);
             }
 
 

@@ -350,7 +350,7 @@ public class SpawnController : MonoBehaviour
             if (i < noBrickPicksLocal)
             {
                 Color shapeColor = (Color)(Color32)availableShapeColors[Random.Range(0, FallingPatterns.fallingPatterns.Count)];
-                availableShapeColors.Remove(shapeColor);
+                availableShapeColors.Remove((Color32)shapeColor);
                 int brickPickCount = Random.Range(noBrickPickCountsLocal[0], noBrickPickCountsLocal[1]);
                 brickPickColors[i] = new BrickPickColor(shapeColor, brickPickCount);
 
@@ -475,6 +475,7 @@ public class SpawnController : MonoBehaviour
                         PoolGamePiece.FastDespawn(piece);
                     }
                 }
+                System.Array.Clear(fallingLine.LinePieces, 0, fallingLine.LinePieces.Length);
             }
             fallingSets.FallingLines.Clear();
         }
@@ -546,6 +547,7 @@ public class SpawnController : MonoBehaviour
         else
         {
             ClearAllElements();
+            movedSteps = 0;
             FastSpawnClones();
             removingAllStack = false;
         }
@@ -752,6 +754,7 @@ public class SpawnController : MonoBehaviour
                         spawnedClonesRemovedLinesIndexesSorted.Add(spawnedClonesLineIndex, spawnedClonesLineIndex);
                         Pool.FastDespawn(bLine.gameObject);
                         scoreController.Score += score;
+                        score = 0;
                     }
 
                 }
@@ -1396,8 +1399,9 @@ public class SpawnController : MonoBehaviour
             }
         }
 
-        foreach (Transform gamePiece in gameLine.gameObject.transform)
+        for (int c = gameLine.gameObject.transform.childCount - 1; c >= 0; c--)
         {
+            Transform gamePiece = gameLine.gameObject.transform.GetChild(c);
             gamePiece.SetParent(null);
             spawnedPiecesClones.Remove(gamePiece.gameObject);
             PoolGamePiece.FastDespawn(gamePiece.gameObject);

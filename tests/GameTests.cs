@@ -140,14 +140,14 @@ public class GameTests : GameTest {
 	}
 
 	[Fact]
-	public void LinesClearedTogetherScoreARunningTotal() {
+	public void LinesClearedTogetherScoreEachTheirOwnPieces() {
 		Run("seed 12");
 		StartGame(0);
 		ClearLine();
 		// A piece four high filled the gaps of the two top lines at once: both went, and the stack was refilled.
-		// Each line adds the drop's running total of pieces, so the second line is worth 8: 4 + 8.
+		// Each line adds its own four pieces: 4 + 4.
 		Assert.Equal(4, Spawn.spawnedClones.Count);
-		Assert.Equal(12, Scorer.Score);
+		Assert.Equal(8, Scorer.Score);
 	}
 
 	[Fact]
@@ -201,6 +201,8 @@ public class GameTests : GameTest {
 		Run("wait 1");
 		Assert.Equal(4, Spawn.spawnedClones.Count);
 		Assert.Equal(12, Pieces(Spawn.spawnedClones));
+		// The floor, where a piece that meets no brick lands, is again just under the new stack.
+		Assert.Equal(Spawn.spawnedClones[0].transform.position.y, Get<float>(Spawn, "lastBottomPositionStart") + Get<float>(Spawn, "movedSteps"), 3);
 	}
 
 	[Fact]
@@ -284,12 +286,14 @@ public class GameTests : GameTest {
 		StartGame(0);
 		SpawnController first = Spawn;
 		Scorer.Score = 12;
-		Run("swipe down", "wait 1.5");
-		Assert.Equal(6, Spawn.spawnedClones.Count);
+		// Restarted from the pause screen while the dropped piece still falls: a whole new board.
+		Run("swipe down", "wait 0.05", "click SpawnController.TryPauseApp", "wait 1");
+		Assert.NotEmpty(Get<System.Collections.Generic.List<FallingLineSets>>(Spawn, "fallingLines"));
 		Run("click SpawnController.RestartLevel", "wait 0.5");
 		Assert.Same(first, Spawn);
 		Assert.Equal("ScoreText: 0", Shown("ScoreText"));
 		Assert.Equal(4, Spawn.spawnedClones.Count);
+		Assert.All(Spawn.spawnedClones.Concat(Spawn.rotatingPlayerClones).SelectMany(line => line.GetComponent<GameLine>().LinePieces).Where(piece => piece != null), piece => Assert.True(piece.activeInHierarchy));
 
 		Scorer.Score = 12;
 		Run("click SpawnController.ReplayClicked", "wait 1");
