@@ -67,7 +67,6 @@ namespace GoogleMobileAds.Api {
 	}
 
 	public class InterstitialAd {
-		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<EventArgs> OnAdClosed;
 
 		private bool loaded;
@@ -81,9 +80,6 @@ namespace GoogleMobileAds.Api {
 				return;
 			}
 			loaded = true;
-			if (OnAdLoaded != null) {
-				OnAdLoaded(this, EventArgs.Empty);
-			}
 		}
 
 		public bool IsLoaded() {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -37,13 +36,7 @@ public abstract class GameTest : IDisposable {
 	}
 
 	protected static T Get<T>(object target, string field) {
-		for (Type t = target.GetType(); t != null; t = t.BaseType) {
-			FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (info != null) {
-				return (T)info.GetValue(target);
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
+		return (T)Scenes.Field(target, field).GetValue(target);
 	}
 
 	protected static bool Printed(string text) {

@@ -140,7 +140,7 @@ namespace UnityEngine {
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-		Component AddComponent(Type type) {
+		internal Component AddComponent(Type type) {
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.owner = this;
 			components.Add(c);
@@ -288,11 +288,7 @@ namespace UnityEngine {
 			clone.transform.localRotation = source.transform.localRotation;
 			foreach (Component c in source.components) {
 				if (c is Transform) continue;
-				Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
-				copy.owner = clone;
-				clone.components.Add(copy);
-				Driver.components.Add(copy);
-				map[c] = copy;
+				map[c] = clone.AddComponent(c.GetType());
 			}
 			foreach (Transform child in source.transform.children) {
 				GameObject childClone = Copy(child.gameObject, map);

@@ -42,39 +42,20 @@ namespace UnityEngine {
 		public static void Quit() { Driver.QuitRequested = true; }
 	}
 
-	// Kept in a file under persistentDataPath, written at every change.
+	// Kept in a file under persistentDataPath, written at Save.
 	public static class PlayerPrefs {
-		static Dictionary<string, string> values = new Dictionary<string, string>();
+		static Dictionary<string, int> values = new Dictionary<string, int>();
 
 		static string FilePath { get { return Path.Combine(Driver.dataPath, "PlayerPrefs.json"); } }
 
 		internal static void Load() {
 			values = File.Exists(FilePath)
-				? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
-				: new Dictionary<string, string>();
+				? JsonSerializer.Deserialize<Dictionary<string, int>>(File.ReadAllText(FilePath))
+				: new Dictionary<string, int>();
 		}
 
-		static void Set(string key, string value) {
-			values[key] = value;
-			Save();
-		}
-
-		static string Get(string key) {
-			string value;
-			return values.TryGetValue(key, out value) ? value : null;
-		}
-
-		public static void SetInt(string key, int value) { Set(key, value.ToString()); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-		public static void SetString(string key, string value) { Set(key, value); }
-		public static int GetInt(string key, int defaultValue = 0) { int v; return int.TryParse(Get(key), out v) ? v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) {
-			float v;
-			return float.TryParse(Get(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
-		public static string GetString(string key, string defaultValue = "") { return Get(key) ?? defaultValue; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteAll() { values.Clear(); Save(); }
+		public static void SetInt(string key, int value) { values[key] = value; }
+		public static int GetInt(string key, int defaultValue = 0) { int v; return values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(values)); }
 	}
 
