@@ -12,10 +12,10 @@ public class FallingLineSets {
 
 	public int IndexToCheck {get;set;}
 
-	private GameObject [] bellowLineToStartCheck = new GameObject[4];
-	public GameObject[] BellowLineToStartCheck {
-		get { return bellowLineToStartCheck; }
-		set { bellowLineToStartCheck = value; }
+	private GameObject [] belowLineToStartCheck = new GameObject[4];
+	public GameObject[] BelowLineToStartCheck {
+		get { return belowLineToStartCheck; }
+		set { belowLineToStartCheck = value; }
 	}
 
 	private GameObject [] aboveLineToStartCheck = new GameObject[4];

@@ -91,7 +91,7 @@ public class FallingPatterns {
 
 	}
 
-	public static Color GetPatterColor(int index, bool reverse) {
+	public static Color GetPatternColor(int index, bool reverse) {
 		if (index >= 9 && reverse) {
 			index += COLOR_REVERSE_OFFSET;
 		}

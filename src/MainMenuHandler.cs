@@ -105,8 +105,7 @@ public class MainMenuHandler : MonoBehaviour
     List<GameObject> spawnedPiecesClones = new List<GameObject>();
 
     /// <summary>
-    /// Modulus for wrapping pattern slot indexes; CreateLine declares its own local of the same
-    /// name with a different value.
+    /// Modulus for wrapping pattern slot indexes.
     /// </summary>
     int NO_PIECES = 4;
     SpawnController.PlayerPatternConfig playerPatternConfig = new SpawnController.PlayerPatternConfig();
@@ -398,26 +397,26 @@ public class MainMenuHandler : MonoBehaviour
         lineClone.transform.SetParent(lineParent, false);
 
         //Create 3 pieces of piece template
-        int NO_PIECES = 3;
+        int piecesCount = 3;
         GameLine gameLine = lineClone.GetComponent<GameLine>();
 
         // Four slots, three pieces: each line leaves one random slot empty, and removing picked
         // indexes keeps slots unique.
-        List<int> TAKEN_INDEXES = new List<int> { 0, 1, 2, 3 };
-        for (int i = 0; i < NO_PIECES; i++)
+        List<int> freeIndexes = new List<int> { 0, 1, 2, 3 };
+        for (int i = 0; i < piecesCount; i++)
         {
 
             GameObject pieceClone = PoolGamePiece.FastSpawn(Vector3.zero, Quaternion.identity);
             pieceClone.transform.SetParent(lineClone.transform, false);
 
-            int randomIndexer = Random.Range(0, TAKEN_INDEXES.Count);
-            int pieceIndex = TAKEN_INDEXES[randomIndexer];
+            int randomIndexer = Random.Range(0, freeIndexes.Count);
+            int pieceIndex = freeIndexes[randomIndexer];
 
             pieceClone.transform.position = lineClone.transform.position;
             // Local position is set last, so the world-position assignment above is overridden by
             // it.
             pieceClone.transform.localPosition = gameStepSpownPositions[pieceIndex];
-            TAKEN_INDEXES.RemoveAt(randomIndexer);
+            freeIndexes.RemoveAt(randomIndexer);
 
             if (DataManager.Instance.themeType == ThemeTypes.ARCH)
             {
@@ -433,7 +432,7 @@ public class MainMenuHandler : MonoBehaviour
             {
                 int patternIndex = UnityEngine.Random.Range(0, FallingPatterns.fallingPatterns.Count);
                 int pattcolorIndex = UnityEngine.Random.Range(0, 2);
-                mesh.CubeColor = FallingPatterns.GetPatterColor(patternIndex, pattcolorIndex == 1);
+                mesh.CubeColor = FallingPatterns.GetPatternColor(patternIndex, pattcolorIndex == 1);
                 mesh.InitialColor = mesh.CubeColor;
             }
             else
@@ -537,9 +536,9 @@ public class MainMenuHandler : MonoBehaviour
 
         float diff = startRiseSpeed * Time.deltaTime;
         // Moves each line in world space, so the rise stays vertical while the container rotates.
-        foreach (GameObject lien in spawnedClones)
+        foreach (GameObject line in spawnedClones)
         {
-            lien.transform.position = new Vector3(lien.transform.position.x, lien.transform.position.y + diff, lien.transform.position.z) ;
+            line.transform.position = new Vector3(line.transform.position.x, line.transform.position.y + diff, line.transform.position.z) ;
         }
 
         CheckAddLines();
@@ -551,7 +550,7 @@ public class MainMenuHandler : MonoBehaviour
         playerPatternConfig.index = Random.Range(0, FallingPatterns.fallingPatterns.Count);
         playerPatternConfig.reverse = Random.Range(0, 2) == 1;
         playerPatternConfig.lineIndexesOffset = Random.Range(0, NO_PIECES);
-        playerPatternConfig.color = FallingPatterns.GetPatterColor(playerPatternConfig.index, playerPatternConfig.reverse);
+        playerPatternConfig.color = FallingPatterns.GetPatternColor(playerPatternConfig.index, playerPatternConfig.reverse);
     }
 
     void SpawnNextPlayerStep(int index, bool reverse, int lineIndexesOffset, UnityEngine.Color color, int spawnPositionIndex)
@@ -622,9 +621,9 @@ public class MainMenuHandler : MonoBehaviour
     {
         // One toggle drives both sound and music, both set to the inverse of the current sound
         // state.
-        bool HasSound = !AudioManager.HasSound();
-        AudioManager.SetSound(HasSound);
-        AudioManager.SetMusic(HasSound);
+        bool hasSound = !AudioManager.HasSound();
+        AudioManager.SetSound(hasSound);
+        AudioManager.SetMusic(hasSound);
 
         if (!AudioManager.HasMusic())
         {

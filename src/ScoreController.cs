@@ -11,12 +11,12 @@ using System.Collections.Generic;
 /// </summary>
 public class BrickPickColor
 {
-    public Color brickPickColors;
-    public int brickPickCounts;
+    public Color color;
+    public int count;
 
-    public BrickPickColor(Color brickPickColors, int brickPickCounts) { 
-        this.brickPickColors = brickPickColors;
-        this.brickPickCounts = brickPickCounts;
+    public BrickPickColor(Color color, int count) { 
+        this.color = color;
+        this.count = count;
     }
 }
 
@@ -496,9 +496,9 @@ public class ScoreController : MonoBehaviour
 
     public void ToogleSound()
     {
-        bool HasSound = !AudioManager.HasSound();
-        AudioManager.SetSound(HasSound);
-        AudioManager.SetMusic(HasSound);
+        bool hasSound = !AudioManager.HasSound();
+        AudioManager.SetSound(hasSound);
+        AudioManager.SetMusic(hasSound);
 
         CheckSetSoundIcon();
     }

@@ -74,7 +74,7 @@ public class SpawnController : MonoBehaviour
     private float dropSpeed = 35;
     private float startRiseSpeed = 0.07f;
     private float riseSpeed;
-    private float[] speedRideDeltas = new float[]{ 0.03f, 0.02f, 0.02f, 0.03f, 0.01f, 0.01f, 0f,  0f, 0.01f }; // the last one is used for all other levels
+    private float[] speedRiseDeltas = new float[]{ 0.03f, 0.02f, 0.02f, 0.03f, 0.01f, 0.01f, 0f,  0f, 0.01f }; // the last one is used for all other levels
 
     private float currentRotation;
     private int[] colIndexes = new int[] { 0, 1, 2, 3 };
@@ -91,7 +91,7 @@ public class SpawnController : MonoBehaviour
     private float lineDestroyTime = 0.5f;
 
     //challenge variables
-    private int timeChallengeremainingTime = 20;
+    private int timeChallengeRemainingTime = 20;
     private int timeChallengeTimeAdd = 2;
 
     // brick pick variables
@@ -221,9 +221,9 @@ public class SpawnController : MonoBehaviour
                 if (fallingSet.IndexToCheck < 0) CalculateStackTops(fallingSet);
 
                 aboveLinePosition = fallingSet.AboveLineToStartCheck[fallingSet.IndexToCheck].transform.position.y;
-                if (fallingSet.BellowLineToStartCheck[fallingSet.IndexToCheck] != null)
+                if (fallingSet.BelowLineToStartCheck[fallingSet.IndexToCheck] != null)
                 {
-                    belowLinePosition = fallingSet.BellowLineToStartCheck[fallingSet.IndexToCheck].transform.position.y;
+                    belowLinePosition = fallingSet.BelowLineToStartCheck[fallingSet.IndexToCheck].transform.position.y;
                 } else
                 {
                     belowLinePosition = lastBottomPositionStart + movedSteps - pieceHeight;
@@ -379,7 +379,7 @@ public class SpawnController : MonoBehaviour
         int brickPickIndex = -1;
         for (int i = 0; i < brickPickColors.Length; i++)
         {
-            if (brickPickColors[i] != null && brickPickColors[i].brickPickColors == coloredMesh.InitialColor)
+            if (brickPickColors[i] != null && brickPickColors[i].color == coloredMesh.InitialColor)
             {
                 brickPickIndex = i;
                 break;
@@ -388,9 +388,9 @@ public class SpawnController : MonoBehaviour
 
         if (brickPickIndex >= 0)
         {
-            scoreController.UpdateBrickPickCount(brickPickIndex, --brickPickColors[brickPickIndex].brickPickCounts);
+            scoreController.UpdateBrickPickCount(brickPickIndex, --brickPickColors[brickPickIndex].count);
 
-            if (brickPickColors[brickPickIndex].brickPickCounts <= 0)
+            if (brickPickColors[brickPickIndex].count <= 0)
             {
                 brickPickColors[brickPickIndex] = null;
                 scoreController.ToggleBrickPickCount(brickPickIndex, false);
@@ -664,7 +664,7 @@ public class SpawnController : MonoBehaviour
         {
             if (!removingAllStack && !brickPickColors.Any(brickPick => brickPick != null))
             {
-                riseSpeed += speedRideDeltas[(scoreController.Level - 1 < speedRideDeltas.Length ? scoreController.Level - 1 : speedRideDeltas.Length - 1)];
+                riseSpeed += speedRiseDeltas[(scoreController.Level - 1 < speedRiseDeltas.Length ? scoreController.Level - 1 : speedRiseDeltas.Length - 1)];
                 scoreController.Level += 1;
                 removingAllStack = true;
                 ClearStack();
@@ -673,7 +673,7 @@ public class SpawnController : MonoBehaviour
         }
         else if (scoreController.Score > lastIncreaseScore && !removingAllStack)
         {
-            riseSpeed += speedRideDeltas[(scoreController.Level - 1 < speedRideDeltas.Length?scoreController.Level - 1: speedRideDeltas.Length - 1)];
+            riseSpeed += speedRiseDeltas[(scoreController.Level - 1 < speedRiseDeltas.Length?scoreController.Level - 1: speedRiseDeltas.Length - 1)];
             scoreController.Level += 1;
 			LeaderBoardHandler.Instance.UnlockAchievment(LeaderBoardHandler.AchievmentTypes.NEW_LEVEL);
 			if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.LEVEL_THRESHOLD)
@@ -740,9 +740,9 @@ public class SpawnController : MonoBehaviour
 
                 if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.TIME_CHALLENGE)
                 {
-                    timeChallengeremainingTime += timeChallengeTimeAdd;
+                    timeChallengeRemainingTime += timeChallengeTimeAdd;
                     timeToAdd += timeChallengeTimeAdd;
-                    scoreController.UpdateTimer(timeChallengeremainingTime);
+                    scoreController.UpdateTimer(timeChallengeRemainingTime);
                 }
 
                 int spawnedClonesLineIndex = spawnedClones.IndexOf(bLine.gameObject);
@@ -761,25 +761,25 @@ public class SpawnController : MonoBehaviour
                 else
                 {
                     Pool.FastDespawn(bLine.gameObject);
-                    FallingLineSets resultFlset1 = null;
+                    FallingLineSets resultFlset = null;
                     int index = -1;
-                    foreach (var flste in fallingLines)
+                    foreach (var fallingSet in fallingLines)
                     {
-                        index = flste.FallingLines.IndexOf(bLine);
+                        index = fallingSet.FallingLines.IndexOf(bLine);
                         if (index >= 0)
                         {
-                            resultFlset1 = flste;
+                            resultFlset = fallingSet;
                             break;
                         }
                     }
-                    if (resultFlset1 != null)
+                    if (resultFlset != null)
                     {
 
-                        fallingLines.Remove(resultFlset1);
+                        fallingLines.Remove(resultFlset);
                         FallingLineSets flset = new FallingLineSets();
                         for (int i = 0; i < index; i++)
                         {
-                            flset.AddLine(resultFlset1.FallingLines[i]);
+                            flset.AddLine(resultFlset.FallingLines[i]);
                         }
 
                         if (flset.FallingLines.Count > 0)
@@ -790,9 +790,9 @@ public class SpawnController : MonoBehaviour
                         }
 
                         flset = new FallingLineSets();
-                        for (int i = index + 1; i < resultFlset1.FallingLines.Count; i++)
+                        for (int i = index + 1; i < resultFlset.FallingLines.Count; i++)
                         {
-                            flset.AddLine(resultFlset1.FallingLines[i]);
+                            flset.AddLine(resultFlset.FallingLines[i]);
                         }
                         
                         if (flset.FallingLines.Count > 0)
@@ -823,16 +823,16 @@ public class SpawnController : MonoBehaviour
                 i++;
                 current++;
             } while (i < spawnedClonesRemovedLinesIndexesSorted.Values.Count && spawnedClonesRemovedLinesIndexesSorted.Values[i] == current);
-            int indexBellow = (i < spawnedClonesRemovedLinesIndexesSorted.Values.Count) ? spawnedClonesRemovedLinesIndexesSorted.Values[i] : spawnedClones.Count;
+            int indexBelow = (i < spawnedClonesRemovedLinesIndexesSorted.Values.Count) ? spawnedClonesRemovedLinesIndexesSorted.Values[i] : spawnedClones.Count;
 
-            if (current < indexBellow)
+            if (current < indexBelow)
             {
                 Dictionary<int /** game piece index */, Dictionary<int /** spawned index */, GameObject[] /** falling set */> > fallingSets
                     = new Dictionary<int, Dictionary<int, GameObject[]>>();
                 List<GameLine> emptySpaces = new List<GameLine>();
                 List<int> emptySpacesIndexes = new List<int>();
 
-                for (int i2 = current; i2 < indexBellow; i2++)
+                for (int i2 = current; i2 < indexBelow; i2++)
                 {
                     GameLine line = spawnedClones[i2].GetComponent<GameLine>();
                     if (line.IsRemoving)
@@ -897,7 +897,7 @@ public class SpawnController : MonoBehaviour
                         foreach (var dictElement in setDictionary)
                         {
                             bool createNew = false;
-                            var gameLine00 = spawnedClones[dictElement.Key].GetComponent<GameLine>();
+                            var gameLine = spawnedClones[dictElement.Key].GetComponent<GameLine>();
 
                             flsetprevResult = flsetResult;
 
@@ -911,7 +911,7 @@ public class SpawnController : MonoBehaviour
 
                             prevIndex = dictElement.Key;
 
-                            var position = gameLine00.gameObject.transform.position;
+                            var position = gameLine.gameObject.transform.position;
                             GameObject newLine = Pool.FastSpawn(position, Quaternion.identity);
                             newLine.transform.SetParent(gameWorldContainer.transform, false);
                             var glLine = newLine.GetComponent<GameLine>();
@@ -985,7 +985,7 @@ public class SpawnController : MonoBehaviour
         playerPatternConfig.index = Random.Range(0, FallingPatterns.fallingPatterns.Count);
         playerPatternConfig.reverse = Random.Range(0, 2) == 1;
         playerPatternConfig.lineIndexesOffset = Random.Range(0, 4);
-        playerPatternConfig.color = FallingPatterns.GetPatterColor(playerPatternConfig.index, playerPatternConfig.reverse);
+        playerPatternConfig.color = FallingPatterns.GetPatternColor(playerPatternConfig.index, playerPatternConfig.reverse);
     }
 
     private PlayerPatternConfig playerPatternConfig;
@@ -1054,16 +1054,16 @@ public class SpawnController : MonoBehaviour
             {
                 var go = NextPoolGamePiece.FastSpawn(Vector3.zero, Quaternion.identity);
                 go.transform.SetParent(nextStepContainer.transform, false);
-                var index00 = (line[j] + lineIndexesOffset) % 4;
+                var spawnIndex = (line[j] + lineIndexesOffset) % 4;
                 go.transform.position = nextStepContainer.transform.position;
-                go.transform.localPosition = new Vector3(gameStepSpownPositions[index00].x / 4, currentSpawnPositionY, gameStepSpownPositions[index00].z / 4);
+                go.transform.localPosition = new Vector3(gameStepSpownPositions[spawnIndex].x / 4, currentSpawnPositionY, gameStepSpownPositions[spawnIndex].z / 4);
                 
                 var cMesh = go.GetComponent<ColoredMesh>();
                 cMesh.CubeColor = color;
                 cMesh.InitialColor = color;
                 cMesh.UpdateColor();
 
-                go.name = "::" + index00;
+                go.name = "::" + spawnIndex;
                 spawnedNextClones.Add(go);
             }
 
@@ -1094,24 +1094,24 @@ public class SpawnController : MonoBehaviour
         GameObject go = Pool.FastSpawn(spawnPosition, Quaternion.identity);
 
 
-        foreach (Transform ifc in go.transform)
+        foreach (Transform child in go.transform)
         {
-            if (ifc != null && ifc.gameObject.activeInHierarchy)
+            if (child != null && child.gameObject.activeInHierarchy)
             {
-                PoolGamePiece.FastDespawn(ifc.gameObject);
-                spawnedPiecesClones.Remove(ifc.gameObject);
+                PoolGamePiece.FastDespawn(child.gameObject);
+                spawnedPiecesClones.Remove(child.gameObject);
             }
         }
         go.transform.SetParent(lineParent, false);
 
-        int faceIndex = 3;
+        int piecesCount = 3;
         var gameLine = go.GetComponent<GameLine>();
         
         ClearGameLine(gameLine);
 
         var spawnIndexesList = new List<int>(colIndexes);
 
-        for (int i = 0; i < faceIndex; i++)
+        for (int i = 0; i < piecesCount; i++)
         {
             GameObject pieceClone = PoolGamePiece.FastSpawn(Vector3.zero, Quaternion.identity);
 
@@ -1131,7 +1131,7 @@ public class SpawnController : MonoBehaviour
 
             if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.BRICK_PICK)
             {
-                coloredMesh.CubeColor = FallingPatterns.GetPatterColor(Random.Range(0, FallingPatterns.fallingPatterns.Count), Random.Range(0, 2) == 1);
+                coloredMesh.CubeColor = FallingPatterns.GetPatternColor(Random.Range(0, FallingPatterns.fallingPatterns.Count), Random.Range(0, 2) == 1);
                 coloredMesh.InitialColor = coloredMesh.CubeColor;
             } else
                 coloredMesh.CubeColor = lineColor;
@@ -1153,33 +1153,33 @@ public class SpawnController : MonoBehaviour
         GameObject go = Pool.FastSpawn(spawnPosition, Quaternion.identity);
 
 
-        foreach (Transform ifc in go.transform)
+        foreach (Transform child in go.transform)
         {
-            if (ifc != null && ifc.gameObject.activeInHierarchy)
+            if (child != null && child.gameObject.activeInHierarchy)
             {
-                PoolGamePiece.FastDespawn(ifc.gameObject);
-                spawnedPiecesClones.Remove(ifc.gameObject);
+                PoolGamePiece.FastDespawn(child.gameObject);
+                spawnedPiecesClones.Remove(child.gameObject);
             }
         }
         go.transform.SetParent(lineParent, false);
 
-        int faceIndex = lineIndexes.Length;
+        int piecesCount = lineIndexes.Length;
         var gameLine = go.GetComponent<GameLine>();
 
         ClearGameLine(gameLine);
 
-        for (int i = 0; i < faceIndex; i++)
+        for (int i = 0; i < piecesCount; i++)
         {
             GameObject pieceClone = PoolGamePiece.FastSpawn(Vector3.zero, Quaternion.identity);
 
             pieceClone.transform.SetParent(go.transform, false);
-            var index00 = (lineIndexes[i] + indexesOffset) % 4;
+            var spawnIndex = (lineIndexes[i] + indexesOffset) % 4;
             pieceClone.transform.position = go.transform.position;
-            pieceClone.transform.localPosition = gameStepSpownPositions[index00];
+            pieceClone.transform.localPosition = gameStepSpownPositions[spawnIndex];
 
             if (DataManager.Instance.themeType == ThemeTypes.ARCH)
             {
-                float rotation = index00 * 90;
+                float rotation = spawnIndex * 90;
                 pieceClone.transform.Rotate(0, rotation, 0);
             }
             var coloredMesh = pieceClone.GetComponent<ColoredMesh>();
@@ -1190,8 +1190,8 @@ public class SpawnController : MonoBehaviour
             coloredMesh.UpdateColor();
             coloredMesh.index = currentSpawnIndex;
             spawnedPiecesClones.Add(pieceClone);
-            gameLine.LinePieces[index00] = pieceClone;
-            pieceClone.name = "GAMELINE::" + index00;
+            gameLine.LinePieces[spawnIndex] = pieceClone;
+            pieceClone.name = "GAMELINE::" + spawnIndex;
         }
 
         return go;
@@ -1236,7 +1236,7 @@ public class SpawnController : MonoBehaviour
         AudioManager.Instance.PlayLineSwipe();
 
         float spawnPosition = playerPiecesPosition + playerPiecesSpawnPosition;
-        Vector3 roatationPosition = new Vector3(0, spawnPosition + rotatingPlayerClones.Count*pieceHeight/2f, 0);
+        Vector3 rotationPosition = new Vector3(0, spawnPosition + rotatingPlayerClones.Count*pieceHeight/2f, 0);
         Vector3 rotationVector = Vector3.left;
         var angleY = gameWorldContainer.transform.rotation.eulerAngles.y;
 
@@ -1261,8 +1261,8 @@ public class SpawnController : MonoBehaviour
 
         for (int i = 0; i < rotatingPlayerClones.Count; i++)
         {
-            var gameObject = rotatingPlayerClones[i];
-            var gameLine = gameObject.GetComponent<GameLine>();
+            var rotatingPlayerClone = rotatingPlayerClones[i];
+            var gameLine = rotatingPlayerClone.GetComponent<GameLine>();
 
             
             for (int j = 0; j < gameLine.LinePieces.Length / 2; j++)
@@ -1304,7 +1304,7 @@ public class SpawnController : MonoBehaviour
 
             LeanTween.value(gameLine.gameObject, (float value, float ratio) =>
             {
-                gameLine.gameObject.transform.RotateAround(roatationPosition, gameWorldContainer.transform.TransformDirection(rotationVector), value - startAngle);
+                gameLine.gameObject.transform.RotateAround(rotationPosition, gameWorldContainer.transform.TransformDirection(rotationVector), value - startAngle);
                 startAngle = value;
 
             }, 0, -180, 0.11f).setOnComplete(() =>
@@ -1343,7 +1343,7 @@ public class SpawnController : MonoBehaviour
 
         LeanTween.value(playerLimits, (float value, float ratio) =>
         {
-            playerLimits.transform.RotateAround(roatationPosition, gameWorldContainer.transform.TransformDirection(rotationVector), value - startAngle1);
+            playerLimits.transform.RotateAround(rotationPosition, gameWorldContainer.transform.TransformDirection(rotationVector), value - startAngle1);
             startAngle1 = value;
 
         }, 0, -180, 0.13f).setOnComplete(() =>
@@ -1526,9 +1526,9 @@ public class SpawnController : MonoBehaviour
     private void DropPlayerPiece()
     {
         FallingLineSets flset = new FallingLineSets();
-        foreach (var gameObject in rotatingPlayerClones)
+        foreach (var rotatingPlayerClone in rotatingPlayerClones)
         {
-            var gameLine = gameObject.GetComponent<GameLine>();
+            var gameLine = rotatingPlayerClone.GetComponent<GameLine>();
             flset.AddLine(gameLine);
             gameLine.gameObject.transform.SetParent(gameWorldContainer.transform);
         }
@@ -1546,7 +1546,7 @@ public class SpawnController : MonoBehaviour
     {
         for(int i=0; i < 4; i++)
         {
-            fallingSet.BellowLineToStartCheck[i] = null;
+            fallingSet.BelowLineToStartCheck[i] = null;
             fallingSet.AboveLineToStartCheck[i] = null;
         }
 
@@ -1555,7 +1555,7 @@ public class SpawnController : MonoBehaviour
         int[] points = new int[4];
         int noPointsFilled = 0;
 
-        //iterate over each bellow line starting from last
+        //iterate over each below line starting from last
         for(int i = spawnedClones.Count-1; i >= 0; i--)
         {
             var gameObj = spawnedClones[i];
@@ -1574,10 +1574,10 @@ public class SpawnController : MonoBehaviour
 
                 for (int j = 0; j < 4; j++)
                 {
-                    if (gameLine.LinePieces[j] != null && fallingSet.BellowLineToStartCheck[j] == null)
+                    if (gameLine.LinePieces[j] != null && fallingSet.BelowLineToStartCheck[j] == null)
                     {
                         points[j] = i+1;
-                        fallingSet.BellowLineToStartCheck[j] = gameLine.LinePieces[j];
+                        fallingSet.BelowLineToStartCheck[j] = gameLine.LinePieces[j];
                         noPointsFilled++;
                     }
                 }
@@ -1593,7 +1593,7 @@ public class SpawnController : MonoBehaviour
         for (int i = 0; i < fallingSet.FallingLines.Count; i++)
         {
             var gameLine = fallingSet.FallingLines[i];
-            var belowLines = fallingSet.BellowLineToStartCheck;
+            var belowLines = fallingSet.BelowLineToStartCheck;
 
             for (int j = 0; j < 4; j++)
             {
@@ -1636,7 +1636,7 @@ public class SpawnController : MonoBehaviour
     {
         for (int i = 0; i < 4; i++)
         {
-            fallingSet.BellowLineToStartCheck[i] = null;
+            fallingSet.BelowLineToStartCheck[i] = null;
             fallingSet.AboveLineToStartCheck[i] = null;
         }
 
@@ -1645,7 +1645,7 @@ public class SpawnController : MonoBehaviour
         int[] points = new int[4];
         int noPointsFilled = 0;
 
-        //iterate over each bellow line starting from last
+        //iterate over each below line starting from last
         for (int i = spawnedClones.Count - 1; i >= 0; i--)
         {
             var gameObj = spawnedClones[i];
@@ -1664,10 +1664,10 @@ public class SpawnController : MonoBehaviour
 
                 for (int j = 0; j < 4; j++)
                 {
-                    if (gameLine.LinePieces[j] != null && fallingSet.BellowLineToStartCheck[j] == null)
+                    if (gameLine.LinePieces[j] != null && fallingSet.BelowLineToStartCheck[j] == null)
                     {
                         points[j] = i + 1;
-                        fallingSet.BellowLineToStartCheck[j] = gameLine.LinePieces[j];
+                        fallingSet.BelowLineToStartCheck[j] = gameLine.LinePieces[j];
                         noPointsFilled++;
                     }
                 }
@@ -1683,7 +1683,7 @@ public class SpawnController : MonoBehaviour
         for (int i = 0; i < fallingSet.FallingLines.Count; i++)
         {
             var gameLine = fallingSet.FallingLines[i];
-            var belowLines = fallingSet.BellowLineToStartCheck;
+            var belowLines = fallingSet.BelowLineToStartCheck;
 
             for (int j = 0; j < 4; j++)
             {
@@ -1792,7 +1792,7 @@ public class SpawnController : MonoBehaviour
         while (!gameOver)
         {
 
-            if (timeChallengeremainingTime < 0)
+            if (timeChallengeRemainingTime < 0)
             {
                 scoreController.OnTimeUp();
                 gameOver = true;
@@ -1803,7 +1803,7 @@ public class SpawnController : MonoBehaviour
             else
             {
                 if (!isStopped)
-                    scoreController.UpdateTimer(timeChallengeremainingTime--); 
+                    scoreController.UpdateTimer(timeChallengeRemainingTime--); 
                 yield return new WaitForSeconds(1.0f);
             }
         }
