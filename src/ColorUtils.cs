@@ -82,12 +82,12 @@ public class ThemeColorHandler {
 	public ThemeColorHandler () {
 		int index = UnityEngine.Random.Range (0, ColorUtils.colorThemePatterns.Count/3);
 		for (int i = 0; i < colorFrom.Length; i++) {
-			colorFrom[i] = (Color)(Color32)ColorUtils.colorThemePatterns [3*index + i];
+			colorFrom[i] = (Color32)ColorUtils.colorThemePatterns [3*index + i];
 		} 
 		colorFrom [2].a = alpha;
 		index = UnityEngine.Random.Range (0, ColorUtils.colorThemePatterns.Count/3);
 		for (int i = 0; i < colorTo.Length; i++) {
-			colorTo[i] = (Color)(Color32)ColorUtils.colorThemePatterns [3*index + i];
+			colorTo[i] = (Color32)ColorUtils.colorThemePatterns [3*index + i];
 		} 
 		colorTo[2].a = alpha;
 	}
@@ -99,7 +99,7 @@ public class ThemeColorHandler {
 				colorFrom[i] = colorTo[i];
 			} 
 			for (int i = 0; i < colorTo.Length; i++) {
-				colorTo[i] = (Color)(Color32)ColorUtils.colorThemePatterns [3*index + i];
+				colorTo[i] = (Color32)ColorUtils.colorThemePatterns [3*index + i];
 			} 
 			colorTo [2].a = alpha;
 		}

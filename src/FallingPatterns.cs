@@ -96,8 +96,7 @@ public class FallingPatterns {
 			index += COLOR_REVERSE_OFFSET;
 		}
 
-		Color color = (Color) (Color32) colorPatterns [index];
-		return color;
+		return (Color32) colorPatterns [index];
 	}
 
 }

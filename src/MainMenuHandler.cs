@@ -423,7 +423,7 @@ public class MainMenuHandler : MonoBehaviour
                 // The arch theme turns each piece to face its slot, 90 degrees per index, e.g.
                 // slot 3 turns 270 degrees.
                 float angle = pieceIndex * 90;
-                pieceClone.transform.localRotation = Quaternion.identity * Quaternion.AngleAxis(angle, Vector3.up);
+                pieceClone.transform.localRotation = Quaternion.AngleAxis(angle, Vector3.up);
             }
 
 
@@ -557,8 +557,6 @@ public class MainMenuHandler : MonoBehaviour
     {
         ArrayList pattern = (ArrayList)FallingPatterns.fallingPatterns[index];
 
-        float height = pieceHeight;
-
         float pos = 0;
         for (int i = 0; i < pattern.Count; i++)
         {
@@ -583,7 +581,7 @@ public class MainMenuHandler : MonoBehaviour
                 spawnedClones.Add(go);
             }
 
-            pos += height;
+            pos += pieceHeight;
         }
     }
 

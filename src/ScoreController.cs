@@ -562,10 +562,9 @@ public class ScoreController : MonoBehaviour
 
         // Only minutes and seconds are shown, so 3725 seconds displays as 02:05 with the hour
         // dropped.
-        string answer = string.Format("{0:D2}:{1:D2}",
+        timerText.text = string.Format("{0:D2}:{1:D2}",
                         t.Minutes,
                         t.Seconds);
-        timerText.text = answer;
 
         
     }

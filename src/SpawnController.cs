@@ -308,14 +308,12 @@ public class SpawnController : MonoBehaviour
 
                     for(int j = i+1; j < fallingLines.Count; j++)
                     {
-                        var fallingSetListed = fallingLines[j];
-                        CalculateStackTops(fallingSetListed);
+                        CalculateStackTops(fallingLines[j]);
                     }
 
                     for (int j = i-1; j >= 0; j--)
                     {
-                        var fallingSetListed = fallingLines[j];
-                        CalculateStackTops(fallingSetListed);
+                        CalculateStackTops(fallingLines[j]);
                     }
 
                 }
@@ -349,7 +347,7 @@ public class SpawnController : MonoBehaviour
         {
             if (i < noBrickPicksLocal)
             {
-                Color shapeColor = (Color)(Color32)availableShapeColors[Random.Range(0, FallingPatterns.fallingPatterns.Count)];
+                Color shapeColor = (Color32)availableShapeColors[Random.Range(0, FallingPatterns.fallingPatterns.Count)];
                 availableShapeColors.Remove((Color32)shapeColor);
                 int brickPickCount = Random.Range(noBrickPickCountsLocal[0], noBrickPickCountsLocal[1]);
                 brickPickColors[i] = new BrickPickColor(shapeColor, brickPickCount);
@@ -508,7 +506,6 @@ public class SpawnController : MonoBehaviour
                     var coloredMesh = line.LinePieces[i].gameObject.GetComponent<ColoredMesh>();
                     Color initialColor = coloredMesh.CubeColor;
 
-                    var parentLinePositon = line.gameObject.transform.position;
                     LeanTween.value(gameObject, (Color col) =>
                     {
                         coloredMesh.CubeColor = col;
@@ -816,8 +813,7 @@ public class SpawnController : MonoBehaviour
 
         for (int i = 0; i < spawnedClonesRemovedLinesIndexesSorted.Values.Count;)
         {
-            int currentIndex = spawnedClonesRemovedLinesIndexesSorted.Values[i];
-            int current = currentIndex;
+            int current = spawnedClonesRemovedLinesIndexesSorted.Values[i];
             do
             {
                 i++;
@@ -917,7 +913,7 @@ public class SpawnController : MonoBehaviour
                             var glLine = newLine.GetComponent<GameLine>();
                             ClearGameLine(glLine);
 
-                            for (int j = 0; j < newLine.GetComponent<GameLine>().LinePieces.Length; j++)
+                            for (int j = 0; j < glLine.LinePieces.Length; j++)
                             {
                                 glLine.LinePieces[j] = dictElement.Value[j];
                                 if (dictElement.Value[j] != null)
@@ -1240,8 +1236,6 @@ public class SpawnController : MonoBehaviour
         Vector3 rotationVector = Vector3.left;
         var angleY = gameWorldContainer.transform.rotation.eulerAngles.y;
 
-        Vector3 gridInitialRotation = Vector3.left;
-
         if ((angleY <= 45 && angleY >= 0) || (angleY <= 360 && angleY > 315))
         {
             rotationVector = Vector3.left;
@@ -1294,10 +1288,6 @@ public class SpawnController : MonoBehaviour
                 }
             }
 
-            int ii = i;
-
-            var initialRotation = gameLine.gameObject.transform.localRotation;
-            var initialPosition = gameLine.gameObject.transform.position;
             noPieces++;
 
             float startAngle = 0;
