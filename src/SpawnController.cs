@@ -706,102 +706,97 @@ public class SpawnController : MonoBehaviour
         int timeToAdd = 0;
         foreach (var bLine in boardLines)
         {
-            bool linesCanBeRemove = true;
+            LeaderBoardHandler.Instance.UnlockAchievment(LeaderBoardHandler.AchievmentTypes.FIRST_LINE);
 
-            if (linesCanBeRemove)
+            for (int i = 0; i < bLine.LinePieces.Length; i++)
             {
-                LeaderBoardHandler.Instance.UnlockAchievment(LeaderBoardHandler.AchievmentTypes.FIRST_LINE);
-
-                for (int i = 0; i < bLine.LinePieces.Length; i++)
+                if (bLine.LinePieces[i] != null)
                 {
-                    if (bLine.LinePieces[i] != null)
+                    if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.BRICK_PICK)
                     {
-                        if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.BRICK_PICK)
-                        {
-                            if (CheckBrickPick(bLine.LinePieces[i]))
-                            {
-                                score += pieceScore;
-                            }
-                        }
-                        else
+                        if (CheckBrickPick(bLine.LinePieces[i]))
                         {
                             score += pieceScore;
                         }
-
-                        PoolGamePiece.FastDespawn(bLine.LinePieces[i].gameObject);
-                        spawnedPiecesClones.Remove(bLine.LinePieces[i].gameObject);
-                        bLine.LinePieces[i].gameObject.transform.SetParent(null);
-                        bLine.LinePieces[i] = null;
                     }
-                }
-
-                if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.TIME_CHALLENGE)
-                {
-                    timeChallengeRemainingTime += timeChallengeTimeAdd;
-                    timeToAdd += timeChallengeTimeAdd;
-                    scoreController.UpdateTimer(timeChallengeRemainingTime);
-                }
-
-                int spawnedClonesLineIndex = spawnedClones.IndexOf(bLine.gameObject);
-                if (spawnedClonesLineIndex >= 0)
-                {
-
-                    if (!spawnedClonesRemovedLinesIndexesSorted.ContainsKey(spawnedClonesLineIndex))
+                    else
                     {
-                        spawnedClonesRemovedLinesIndexesSorted.Add(spawnedClonesLineIndex, spawnedClonesLineIndex);
-                        Pool.FastDespawn(bLine.gameObject);
-                        scoreController.Score += score;
-                        score = 0;
+                        score += pieceScore;
                     }
 
+                    PoolGamePiece.FastDespawn(bLine.LinePieces[i].gameObject);
+                    spawnedPiecesClones.Remove(bLine.LinePieces[i].gameObject);
+                    bLine.LinePieces[i].gameObject.transform.SetParent(null);
+                    bLine.LinePieces[i] = null;
                 }
-                else
+            }
+
+            if (DataManager.Instance.CurrentSpawnControllerType == SpawnControllerType.TIME_CHALLENGE)
+            {
+                timeChallengeRemainingTime += timeChallengeTimeAdd;
+                timeToAdd += timeChallengeTimeAdd;
+                scoreController.UpdateTimer(timeChallengeRemainingTime);
+            }
+
+            int spawnedClonesLineIndex = spawnedClones.IndexOf(bLine.gameObject);
+            if (spawnedClonesLineIndex >= 0)
+            {
+
+                if (!spawnedClonesRemovedLinesIndexesSorted.ContainsKey(spawnedClonesLineIndex))
                 {
+                    spawnedClonesRemovedLinesIndexesSorted.Add(spawnedClonesLineIndex, spawnedClonesLineIndex);
                     Pool.FastDespawn(bLine.gameObject);
-                    FallingLineSets resultFlset = null;
-                    int index = -1;
-                    foreach (var fallingSet in fallingLines)
+                    scoreController.Score += score;
+                    score = 0;
+                }
+
+            }
+            else
+            {
+                Pool.FastDespawn(bLine.gameObject);
+                FallingLineSets resultFlset = null;
+                int index = -1;
+                foreach (var fallingSet in fallingLines)
+                {
+                    index = fallingSet.FallingLines.IndexOf(bLine);
+                    if (index >= 0)
                     {
-                        index = fallingSet.FallingLines.IndexOf(bLine);
-                        if (index >= 0)
-                        {
-                            resultFlset = fallingSet;
-                            break;
-                        }
+                        resultFlset = fallingSet;
+                        break;
                     }
-                    if (resultFlset != null)
+                }
+                if (resultFlset != null)
+                {
+
+                    fallingLines.Remove(resultFlset);
+                    FallingLineSets flset = new FallingLineSets();
+                    for (int i = 0; i < index; i++)
                     {
+                        flset.AddLine(resultFlset.FallingLines[i]);
+                    }
 
-                        fallingLines.Remove(resultFlset);
-                        FallingLineSets flset = new FallingLineSets();
-                        for (int i = 0; i < index; i++)
-                        {
-                            flset.AddLine(resultFlset.FallingLines[i]);
-                        }
+                    if (flset.FallingLines.Count > 0)
+                    {
+                        flset.IsFalling = true;
+                        flset.IsPlayerSet = false;
+                        fallingLines.Add(flset);
+                    }
 
-                        if (flset.FallingLines.Count > 0)
-                        {
-                            flset.IsFalling = true;
-                            flset.IsPlayerSet = false;
-                            fallingLines.Add(flset);
-                        }
-
-                        flset = new FallingLineSets();
-                        for (int i = index + 1; i < resultFlset.FallingLines.Count; i++)
-                        {
-                            flset.AddLine(resultFlset.FallingLines[i]);
-                        }
-                        
-                        if (flset.FallingLines.Count > 0)
-                        {
-                            flset.IsFalling = true;
-                            flset.IsPlayerSet = false;
-                            fallingLines.Add(flset);
-                        }
-
+                    flset = new FallingLineSets();
+                    for (int i = index + 1; i < resultFlset.FallingLines.Count; i++)
+                    {
+                        flset.AddLine(resultFlset.FallingLines[i]);
+                    }
+                    
+                    if (flset.FallingLines.Count > 0)
+                    {
+                        flset.IsFalling = true;
+                        flset.IsPlayerSet = false;
+                        fallingLines.Add(flset);
                     }
 
                 }
+
             }
         }
 
