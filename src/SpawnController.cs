@@ -251,7 +251,7 @@ public class SpawnController : MonoBehaviour
                         var fallingLine = fallingSet.FallingLines[fallingLineIndex];
                         var gameLine = spawnedClones[j].GetComponent<GameLine>();
                         int noIndexesFilled = 0;
-                        for (int k = 0; k < 4; k++)
+                        for (int k = 0; k < NO_PIECES; k++)
                         {
                             if (fallingLine.LinePieces[k] != null)
                             {
@@ -268,7 +268,7 @@ public class SpawnController : MonoBehaviour
                             }
                         }
 
-                        if (noIndexesFilled == 4 && !gameLine.IsRemoving)
+                        if (noIndexesFilled == NO_PIECES && !gameLine.IsRemoving)
                         {
                             linesToRemove.Add(gameLine);
                             gameLine.IsRemoving = true;
@@ -846,7 +846,7 @@ public class SpawnController : MonoBehaviour
 
                                 if (!fallingSets[coloredMesh.index].ContainsKey(i2))
                                 {
-                                    fallingSets[coloredMesh.index][i2] = new GameObject[4];
+                                    fallingSets[coloredMesh.index][i2] = new GameObject[NO_PIECES];
                                 }
 
                                 fallingSets[coloredMesh.index][i2][j] = line.LinePieces[j];
@@ -975,7 +975,7 @@ public class SpawnController : MonoBehaviour
     {
         playerPatternConfig.index = Random.Range(0, FallingPatterns.fallingPatterns.Count);
         playerPatternConfig.reverse = Random.Range(0, 2) == 1;
-        playerPatternConfig.lineIndexesOffset = Random.Range(0, 4);
+        playerPatternConfig.lineIndexesOffset = Random.Range(0, NO_PIECES);
         playerPatternConfig.color = FallingPatterns.GetPatternColor(playerPatternConfig.index, playerPatternConfig.reverse);
     }
 
@@ -1045,7 +1045,7 @@ public class SpawnController : MonoBehaviour
             {
                 var go = NextPoolGamePiece.FastSpawn(Vector3.zero, Quaternion.identity);
                 go.transform.SetParent(nextStepContainer.transform, false);
-                var spawnIndex = (line[j] + lineIndexesOffset) % 4;
+                var spawnIndex = (line[j] + lineIndexesOffset) % NO_PIECES;
                 go.transform.position = nextStepContainer.transform.position;
                 go.transform.localPosition = new Vector3(gameStepSpownPositions[spawnIndex].x / 4, currentSpawnPositionY, gameStepSpownPositions[spawnIndex].z / 4);
                 
@@ -1164,7 +1164,7 @@ public class SpawnController : MonoBehaviour
             GameObject pieceClone = PoolGamePiece.FastSpawn(Vector3.zero, Quaternion.identity);
 
             pieceClone.transform.SetParent(go.transform, false);
-            var spawnIndex = (lineIndexes[i] + indexesOffset) % 4;
+            var spawnIndex = (lineIndexes[i] + indexesOffset) % NO_PIECES;
             pieceClone.transform.position = go.transform.position;
             pieceClone.transform.localPosition = gameStepSpownPositions[spawnIndex];
 
@@ -1529,7 +1529,7 @@ public class SpawnController : MonoBehaviour
 
     private void CalculateStackTops(FallingLineSets fallingSet)
     {
-        for(int i=0; i < 4; i++)
+        for(int i=0; i < NO_PIECES; i++)
         {
             fallingSet.BelowLineToStartCheck[i] = null;
             fallingSet.AboveLineToStartCheck[i] = null;
@@ -1537,7 +1537,7 @@ public class SpawnController : MonoBehaviour
 
         int spawnedClonesMinLinePositionIndex = 0;
 
-        int[] points = new int[4];
+        int[] points = new int[NO_PIECES];
         int noPointsFilled = 0;
 
         //iterate over each below line starting from last
@@ -1557,7 +1557,7 @@ public class SpawnController : MonoBehaviour
             {
                 var gameLine = spawnedClones[i].GetComponent<GameLine>();
 
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < NO_PIECES; j++)
                 {
                     if (gameLine.LinePieces[j] != null && fallingSet.BelowLineToStartCheck[j] == null)
                     {
@@ -1567,7 +1567,7 @@ public class SpawnController : MonoBehaviour
                     }
                 }
 
-                if (noPointsFilled == 4) break;
+                if (noPointsFilled == NO_PIECES) break;
             }
         }
 
@@ -1580,7 +1580,7 @@ public class SpawnController : MonoBehaviour
             var gameLine = fallingSet.FallingLines[i];
             var belowLines = fallingSet.BelowLineToStartCheck;
 
-            for (int j = 0; j < 4; j++)
+            for (int j = 0; j < NO_PIECES; j++)
             {
 
                 if (gameLine.LinePieces[j] != null && localMinDistances[j] < 0)
@@ -1610,7 +1610,7 @@ public class SpawnController : MonoBehaviour
                 }
             }
 
-            if (noLinesFilled == 4) break;
+            if (noLinesFilled == NO_PIECES) break;
         }
 
         fallingSet.IndexToCheck = minDistanceIndex;
@@ -1619,7 +1619,7 @@ public class SpawnController : MonoBehaviour
 
     private void CalculateStackTops1(FallingLineSets fallingSet)
     {
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < NO_PIECES; i++)
         {
             fallingSet.BelowLineToStartCheck[i] = null;
             fallingSet.AboveLineToStartCheck[i] = null;
@@ -1627,7 +1627,7 @@ public class SpawnController : MonoBehaviour
 
         int spawnedClonesMinLinePositionIndex = 0;
 
-        int[] points = new int[4];
+        int[] points = new int[NO_PIECES];
         int noPointsFilled = 0;
 
         //iterate over each below line starting from last
@@ -1647,7 +1647,7 @@ public class SpawnController : MonoBehaviour
             {
                 var gameLine = spawnedClones[i].GetComponent<GameLine>();
 
-                for (int j = 0; j < 4; j++)
+                for (int j = 0; j < NO_PIECES; j++)
                 {
                     if (gameLine.LinePieces[j] != null && fallingSet.BelowLineToStartCheck[j] == null)
                     {
@@ -1657,7 +1657,7 @@ public class SpawnController : MonoBehaviour
                     }
                 }
 
-                if (noPointsFilled == 4) break;
+                if (noPointsFilled == NO_PIECES) break;
             }
         }
 
@@ -1670,7 +1670,7 @@ public class SpawnController : MonoBehaviour
             var gameLine = fallingSet.FallingLines[i];
             var belowLines = fallingSet.BelowLineToStartCheck;
 
-            for (int j = 0; j < 4; j++)
+            for (int j = 0; j < NO_PIECES; j++)
             {
 
                 if (gameLine.LinePieces[j] != null && localMinDistances[j] < 0)
@@ -1702,7 +1702,7 @@ public class SpawnController : MonoBehaviour
                 }
             }
 
-            if (noLinesFilled == 4) break;
+            if (noLinesFilled == NO_PIECES) break;
         }
 
 
