@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The game's jobs (9-20) and the rules they rest on, played through the host as a player would.
+// The game's jobs and the rules they rest on, played through the host as a player would.
 public class GameTests : GameTest {
 	static SpawnController Spawn { get { return Live<SpawnController>(); } }
 	static ScoreController Scorer { get { return Live<ScoreController>(); } }
